@@ -32,7 +32,8 @@ public class PauseController : MonoBehaviour
 
     private void Update()
     {
-
+        if (Keyboard.current != null && Keyboard.current[pauseKey].wasPressedThisFrame)
+            TogglePause();
     }
 
     public void TogglePause() //Metodo que llama el boton UI
