@@ -33,6 +33,9 @@ public static class Program
     static CanvasGroup gameOver;
     static PlayerManager players;
     static Player creature;
+    static RectTransform panel;
+
+    static string Decibels(float v01) => $"{20f * Mathf.Log10(v01):0.#}dB";
 
     public static void Main()
     {
@@ -135,9 +138,11 @@ public static class Program
         return string.Join(" ", new[] {
             $"scene={Engine.SceneName}", $"time={Time.time:F2}", $"timeScale={Time.timeScale:0.##}",
             arena ? $"wave={waves.currentWave} alive={waves.aliveEnemies.Count}" : null,
-            arena ? (body != null ? $"body={body.name} health={body.GetComponent<EntityBase>().Health:0.#}" : "body=none") : null,
+            arena ? (body != null ? $"body={body.name} health={body.GetComponent<EntityBase>().Health:0.#} at=({body.transform.position.x:F1}, {body.transform.position.z:F1})" : "body=none") : null,
             arena ? $"paused={(pause.pauseMenuRoot.activeSelf ? "yes" : "no")} gameOver={gameOver.alpha:0.##}" : null,
             $"music={(music != null && music.isPlaying ? music.clip.name : "none")}",
+            SoundManager.Instance != null ? $"volume=music {Decibels(SoundManager.Instance.GetMusicVolume01())} sfx {Decibels(SoundManager.Instance.GetSfxVolume01())}" : null,
+            !arena && panel != null ? $"panel={panel.anchoredPosition}" : null,
             arena ? $"countdown=\"{waves.countdownText.text}\"" : null }.Where(part => part != null));
     }
 
@@ -202,6 +207,7 @@ public static class Program
         var canvas = Ui("Canvas", null, 960, 540, 1920, 1080);
         Add<Canvas>(canvas);
         var main = Ui("MainPanel", canvas.transform, 0, 0, 1920, 1080);
+        panel = main.GetComponent<RectTransform>();
         var logo = Ui("Logo", main.transform, 0, 300, 600, 200);
         Add<UIParallaxPanelMouse>(main, ("layers", new[] { new UIParallaxPanelMouse.Layer { target = logo.GetComponent<RectTransform>(), strength = new Vector2(40, 20) } }));
         var options = Ui("OptionsPanel", canvas.transform, 0, 0, 1920, 1080);
