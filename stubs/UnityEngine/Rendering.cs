@@ -28,7 +28,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture t) => props[Shader.PropertyToID(name)] = t;
         public Vector2 GetTextureScale(string name) => tiling.TryGetValue(Shader.PropertyToID(name), out var v) ? v.scale : Vector2.one;
         public Vector2 GetTextureOffset(string name) => tiling.TryGetValue(Shader.PropertyToID(name), out var v) ? v.offset : Vector2.zero;
-        public void SetTextureScale(string name, Vector2 scale) => tiling[Shader.PropertyToID(name)] = (scale, GetTextureOffset(name));
     }
 
     public class MaterialPropertyBlock
