@@ -310,14 +310,14 @@ public static class Program
         var countdown = Add<TextMeshProUGUI>(Ui("Countdown", canvas.transform, 0, 300));
         var pauseMenu = Ui("PauseMenu", canvas.transform, 0, 0, 1920, 1080);
         var gameOverPanel = Ui("GameOver", canvas.transform, 0, 0, 1920, 1080);
-        var panel = Add<activarpanel>(gameOverPanel);
+        var activar = Add<activarpanel>(gameOverPanel);
         gameOver = gameOverPanel.GetComponent<CanvasGroup>();
         SceneButton("Reintentar", gameOverPanel.transform, 0, 0, "Arena");
         SceneButton("Menu", gameOverPanel.transform, 0, -100, "Menu");
 
         pause = Add<PauseController>(new GameObject("PauseController"), ("pauseMenuRoot", pauseMenu));
         buttons["Continuar"] = (Button("Continuar", pauseMenu.transform, 0, 0, null), pause.TogglePause);
-        var gm = Add<GameManager>(new GameObject("GameManager"), ("pauseController", pause), ("gameOverPanel", panel));
+        var gm = Add<GameManager>(new GameObject("GameManager"), ("pauseController", pause), ("gameOverPanel", activar));
         buttons["Pausa"] = (Button("Pausa", canvas.transform, 850, 480, null), gm.Pause);
 
         // The creature, its controller and the managers
