@@ -412,10 +412,14 @@ public class EnemyAlpha : Enemy
             ((Behaviour)m_Agent).enabled = false;
         }
         // Stop every coroutine so none of them can fire, dash or reset the cooldown once the
-        // player controls this body.
+        // player controls this body; a running AI dash is ended with ExitRoll.
         if (_attackRoutine != null) StopCoroutine(_attackRoutine);
         if (_specialCdRoutine != null) StopCoroutine(_specialCdRoutine);
-        if (_aiRollRoutine != null) StopCoroutine(_aiRollRoutine);
+        if (_aiRollRoutine != null)
+        {
+            StopCoroutine(_aiRollRoutine);
+            ExitRoll();
+        }
     }
 
     private void OnDrawGizmosSelected()

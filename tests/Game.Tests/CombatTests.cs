@@ -15,6 +15,22 @@ public class CombatTests : GameTest
         return shot;
     }
 
+    /// <summary>The creature at the origin with its controller, manager and camera, as the arena has them.</summary>
+    static Player Creature()
+    {
+        var cam = Obj("Main Camera", new Vector3(0, 20, 0), tag: "MainCamera");
+        cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+        Add<Camera>(cam);
+        var cm = Add<CinemachineCamera>(Obj("CM"));
+        var go = Obj("Player", Vector3.zero, tag: "Player");
+        Add<Rigidbody>(go);
+        Add<SphereCollider>(go, ("isTrigger", true), ("center", new Vector3(0, 0.5f, 0)));
+        var creature = Add<Player>(go, ("_speed", 5f));
+        var controller = Add<PlayerController>(Obj("PlayerController"), ("body", creature));
+        Add<PlayerManager>(Obj("PlayerManager"), ("initialPlayer", go), ("playerController", controller), ("cmcamera", cm));
+        return creature;
+    }
+
     [Theory]
     [InlineData(typeof(Bullet))]
     [InlineData(typeof(Bullet_Doña))]
@@ -195,6 +211,26 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void EnemyAlpha_TakenInTheMiddleOfItsDash_TakesDamageAgain()
+    {
+        Component bala = null;
+        EnemyAlpha alpha = null;
+        Engine.Build(() =>
+        {
+            Creature();
+            bala = Projectile<Bullet>(("_speed", 10f), ("_damage", 10f));
+            alpha = Enemy<EnemyAlpha>(new Vector3(6, 0, 0), new[] { ("Attack", "Shoot") },
+                ("_speed", 3f), ("AttackDistance", 7f), ("RollTime", 1f), ("bulletPrefab", bala));
+        });
+
+        Run(0.4f);
+        Assert.Same(alpha.gameObject, PlayerManager.Instance.CurrentPlayer);
+        Shoot(bala, alpha.transform.position + new Vector3(3, 0, 0), -Vector3.right, "Enemy");
+        Run(0.5f);
+        Assert.Equal(90f, alpha.Health);
+    }
+
+    [Fact]
     public void RaldeRio_ChasesAndShootsAtThePlayerOncePerCooldown()
     {
         RaldeRio rio = null;
@@ -225,16 +261,7 @@ public class CombatTests : GameTest
         RaldeRio body = null, other = null;
         Engine.Build(() =>
         {
-            var cam = Obj("Main Camera", new Vector3(0, 20, 0), tag: "MainCamera");
-            cam.transform.rotation = Quaternion.Euler(90, 0, 0);
-            Add<Camera>(cam);
-            var cm = Add<CinemachineCamera>(Obj("CM"));
-            var go = Obj("Player", Vector3.zero, tag: "Player");
-            Add<Rigidbody>(go);
-            Add<SphereCollider>(go, ("isTrigger", true), ("center", new Vector3(0, 0.5f, 0)));
-            creature = Add<Player>(go, ("_speed", 5f));
-            var controller = Add<PlayerController>(Obj("PlayerController"), ("body", creature));
-            Add<PlayerManager>(Obj("PlayerManager"), ("initialPlayer", go), ("playerController", controller), ("cmcamera", cm));
+            creature = Creature();
             var bullet = Projectile<Bullet_RaldeRio>(("_speed", 10f), ("_time", 5f));
             body = Enemy<RaldeRio>(new Vector3(2, 0, 0), new[] { ("Attack", "Shoot") }, ("AttackDistance", 0.1f), ("_speed", 5f), ("bulletPrefab", bullet));
             Engine.Set(body, "bulletSpawn", Spawn(body));
