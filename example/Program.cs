@@ -34,6 +34,7 @@ public static class Program
     static PlayerManager players;
     static Player creature;
     static RectTransform panel;
+    static bool sceneLoaded;
 
     static string Decibels(float v01) => $"{20f * Mathf.Log10(v01):0.#}dB";
 
@@ -44,6 +45,7 @@ public static class Program
         Engine.Reset(Environment.TickCount);
         Engine.SceneLoader = name =>
         {
+            sceneLoaded = true;
             buttons.Clear(); sliders.Clear(); toggles.Clear();
             if (name == "Menu") Menu();
             else if (name == "Arena") Arena();
@@ -110,11 +112,20 @@ public static class Program
             case "state":
                 Console.WriteLine(State());
                 return null;
+            case "look":
+                if (arg(1) == null) return "usage: look WORD (part of an object's Parent/Name)";
+                var seen = Engine.Objects.Where(go => Path(go).Contains(arg(1))).ToList();
+                if (seen.Count == 0) return $"no object's path holds '{arg(1)}'";
+                foreach (var go in seen) Console.WriteLine(Look(go));
+                return null;
             default:
-                return $"unknown command '{w[0]}' (wait, key, mouse, click, hover, leave, button, slider, toggle, state)";
+                return $"unknown command '{w[0]}' (wait, key, mouse, click, hover, leave, button, slider, toggle, state, look)";
         }
-        // The frame that sees the input.
+        // The frame that sees the input; a scene it loads also runs its first frame, as the engine
+        // runs Start before it shows anything.
+        sceneLoaded = false;
         Frame();
+        if (sceneLoaded) Frame();
         return null;
     }
 
@@ -144,6 +155,29 @@ public static class Program
             SoundManager.Instance != null ? $"volume=music {Decibels(SoundManager.Instance.GetMusicVolume01())} sfx {Decibels(SoundManager.Instance.GetSfxVolume01())}" : null,
             !arena && panel != null ? $"panel={panel.anchoredPosition}" : null,
             arena ? $"countdown=\"{waves.countdownText.text}\"" : null }.Where(part => part != null));
+    }
+
+    static string Path(GameObject go) => go.transform.parent == null ? go.name : $"{Path(go.transform.parent.gameObject)}/{go.name}";
+
+    // One object: whether it is active, where it is, a body's health and the colour it is drawn with.
+    static string Look(GameObject go)
+    {
+        var body = go.GetComponent<EntityBase>();
+        var sprite = go.GetComponent<SpriteRenderer>();
+        var text = go.GetComponent<TMP_Text>();
+        var renderer = go.GetComponent<Renderer>();
+        Color? colour = sprite != null ? sprite.color : text != null ? text.color : (Color?)null;
+        if (colour == null && renderer != null)
+        {
+            var block = new MaterialPropertyBlock();
+            renderer.GetPropertyBlock(block);
+            var baseColor = block.GetColor(Shader.PropertyToID("_BaseColor"));
+            if (!baseColor.Equals(default(Color))) colour = baseColor;
+        }
+        return string.Join(" ", new[] {
+            Path(go), $"active={(go.activeInHierarchy ? "yes" : "no")}", $"at={go.transform.position}",
+            body != null ? $"health={body.Health:0.#}" : null,
+            colour != null ? $"colour={colour}" : null }.Where(part => part != null));
     }
 
     // ---- building blocks ----
@@ -209,7 +243,7 @@ public static class Program
         var main = Ui("MainPanel", canvas.transform, 0, 0, 1920, 1080);
         panel = main.GetComponent<RectTransform>();
         var logo = Ui("Logo", main.transform, 0, 300, 600, 200);
-        Add<UIParallaxPanelMouse>(main, ("layers", new[] { new UIParallaxPanelMouse.Layer { target = logo.GetComponent<RectTransform>(), strength = new Vector2(40, 20) } }));
+        var parallax = Add<UIParallaxPanelMouse>(main, ("layers", new[] { new UIParallaxPanelMouse.Layer { target = logo.GetComponent<RectTransform>(), strength = new Vector2(40, 20) } }));
         var options = Ui("OptionsPanel", canvas.transform, 0, 0, 1920, 1080);
         options.SetActive(false);
 
@@ -219,7 +253,8 @@ public static class Program
         var exit = Add<ExitButton>(Button("Salir", main.transform, 0, -150, null));
         buttons["Salir"] = (exit.gameObject, exit.ExitGame);
         var back = Add<PanelSwitcher>(Button("Volver", options.transform, 0, -300, null), ("panelToHide", options), ("panelToShow", main));
-        buttons["Volver"] = (back.gameObject, back.Switchpanel);
+        // Volver's OnClick also recenters the main panel it shows again.
+        buttons["Volver"] = (back.gameObject, () => { back.Switchpanel(); parallax.RecenterNow(); });
 
         sliders["Musica"] = (Ui("Musica", options.transform, 0, 100), v => SoundManager.Instance.SetMusicVolume01(v));
         sliders["Efectos"] = (Ui("Efectos", options.transform, 0, 0), v => SoundManager.Instance.SetSfxVolume01(v));
