@@ -12,6 +12,7 @@ public class Bullet : MonoBehaviour
 
     public string Tag;
     private Rigidbody rb;
+    private bool destruyendo;
 
     private void Awake()
     {
@@ -26,8 +27,8 @@ public class Bullet : MonoBehaviour
 
     private void OnTriggerEnter(Collider collision)
     {
-        // Tag is the shooter's tag, so a bullet ignores its own side.
-        if (collision.CompareTag(Tag)) { return; }
+        // Tag is the shooter's tag, so a bullet ignores its own side; once going it hits nothing.
+        if (destruyendo || collision.CompareTag(Tag)) { return; }
 
         if (collision.TryGetComponent(out ICanGetDamage canGetDamage))  //aqui se añade interface acordemente
 
@@ -44,8 +45,8 @@ public class Bullet : MonoBehaviour
     private void Destruir()
     {
         SoundManager.Instance.PlayBalaDaño();
-        // The 0.5 s delay lets the destroy animation play; the bullet can still trigger hits until
-        // it is gone.
+        // The 0.5 s delay lets the destroy animation play; the bullet hits nothing more meanwhile.
+        destruyendo = true;
         Destroy(gameObject, 0.5f);
         animator.SetTrigger("Destruir");
 

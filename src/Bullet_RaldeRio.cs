@@ -13,6 +13,7 @@ public class Bullet_RaldeRio : MonoBehaviour
 
     public string Tag;
     private Rigidbody rb;
+    private bool destruyendo;
 
     private void Awake()
     {
@@ -28,7 +29,8 @@ public class Bullet_RaldeRio : MonoBehaviour
 
     private void OnTriggerEnter(Collider collision)
     {
-        if (collision.CompareTag(Tag)) { return; }
+        // Once going, until the delayed destroy, it hits nothing more.
+        if (destruyendo || collision.CompareTag(Tag)) { return; }
 
         if (collision.TryGetComponent(out ICanGetDamage canGetDamage))  //aqui se añade interface acordemente
         {
@@ -44,6 +46,7 @@ public class Bullet_RaldeRio : MonoBehaviour
 
     private void Destruir()
     {
+        destruyendo = true;
         Destroy(gameObject, 0.5f);
         animator.SetTrigger("Destruir");
 

@@ -14,6 +14,7 @@ public class Lucre_Special_Bullet : MonoBehaviour
 
     public string Tag;
     private Rigidbody rb;
+    private bool destruyendo;
 
     private void Awake()
     {
@@ -27,7 +28,8 @@ public class Lucre_Special_Bullet : MonoBehaviour
 
     private void OnTriggerEnter(Collider collision)
     {
-        if (collision.CompareTag(Tag)) { return; }
+        // Once going, until the delayed destroy, it hits nothing more.
+        if (destruyendo || collision.CompareTag(Tag)) { return; }
 
         if (collision.TryGetComponent(out ICanGetDamage canGetDamage))  //aqui se añade interface acordemente
 
@@ -50,17 +52,18 @@ public class Lucre_Special_Bullet : MonoBehaviour
 
     private void Destruir()
     {
+        destruyendo = true;
         Destroy(gameObject, 0.5f);
         animator.SetTrigger("Destruir");
 
     }
     private void OnDestroy()
     {
-        // Runs on any destruction, including scene unload, so a puddle can be created while the
-        // scene is being torn down.
+        // Runs on any destruction; while the scene is being torn down no puddle is left.
+        if (!gameObject.scene.isLoaded) return;
         var acido = Instantiate(CharcoPrefab, transform.position, Quaternion.identity);
-                // Passes on this object's Unity tag, not the Tag field used to ignore the shooter.
-                acido.Tag = tag;
+                // Passes on the shooter's Tag, so the puddle ignores the same side as the bullet.
+                acido.Tag = Tag;
             }
 
 }

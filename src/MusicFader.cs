@@ -12,6 +12,8 @@ public class MusicFader : MonoBehaviour
     [SerializeField] private float fadeInTime = 0.6f;
 
     private Coroutine routine;
+    // The level before the fade; below zero while no fade is running.
+    private float start = -1f;
 
     /// <summary>
     /// A fade already running is stopped first, so two fades never fight over the volume.
@@ -43,9 +45,9 @@ public class MusicFader : MonoBehaviour
             yield break;
         }
 
-        // Read from the mixer, so a fade interrupted midway captures the lowered level and
-        // restores only that.
-        float start = SoundManager.Instance.GetMusicVolume01();
+        // Read from the mixer only when no fade is running, so a fade that interrupts another
+        // restores the level from before the first one.
+        if (start < 0f) start = SoundManager.Instance.GetMusicVolume01();
 
         float t = 0f;
 
@@ -76,6 +78,7 @@ public class MusicFader : MonoBehaviour
         // Sets the exact starting level, since the last step may have stopped short of k = 1.
         SoundManager.Instance.SetMusicVolume(start);
 
+        start = -1f;
         routine = null;
     }
 }

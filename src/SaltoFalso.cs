@@ -16,8 +16,10 @@ public class SaltoFalso : MonoBehaviour
         // Stops once horizontally on the target.
         if (direction.sqrMagnitude < 0.0001f) return;
 
+        float distancia = direction.magnitude;
         direction.Normalize();
 
-        transform.position += direction * speed * Time.deltaTime;
+        // The last step is cut to the distance left, so it stops on the target instead of passing it.
+        transform.position += direction * Mathf.Min(speed * Time.deltaTime, distancia);
     }
 }

@@ -57,8 +57,8 @@ public class SoundManager : MonoBehaviour
     private int sfxIndex;
 
     /// <summary>
-    /// Keyed by ClipList reference and holds only the most recent source per list; StopSfx can stop
-    /// that source even after the pool has reused it for another sound.
+    /// Keyed by ClipList reference and holds only the most recent source per list; StopSfx stops
+    /// that source only while it still plays one of the list's clips.
     /// </summary>
     private Dictionary<ClipList, AudioSource> activeSfx =
         new Dictionary<ClipList, AudioSource>();
@@ -392,7 +392,7 @@ public class SoundManager : MonoBehaviour
 
         if (activeSfx.TryGetValue(list, out AudioSource src))
         {
-            if (src != null && src.isPlaying)
+            if (src != null && src.isPlaying && list.clips.Contains(src.clip))
                 src.Stop();
         }
     }

@@ -95,8 +95,7 @@ public class SpriteCamouflageFromGround : MonoBehaviour
         // Texture properties are tried before flat color properties.
         if (TryGetTexture2D(mat, "_BaseMap", out tex))
         {
-            uv = ApplyTilingOffset(mat, "_BaseMap", uv);
-            if (TrySampleTexture(tex, uv, out color))
+            if (TrySampleTexture(tex, ApplyTilingOffset(mat, "_BaseMap", uv), out color))
                 return true;
         }
 

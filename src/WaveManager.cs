@@ -72,7 +72,8 @@ public class WaveManager : MonoBehaviour
     /// </summary>
     private bool waveRunning = false;
     /// <summary>
-    /// Set during the countdown so Update cannot start a second wave while the list is still empty.
+    /// Set during the countdown and the spawning so Update cannot start a second wave while the list
+    /// is still empty.
     /// </summary>
     private bool waveStarting = false;
 
@@ -158,12 +159,12 @@ public class WaveManager : MonoBehaviour
         List<int> enabledTypeIndices = GetEnabledTypesForWave(wave);
         List<float> weights = BuildUniformWeights(enabledTypeIndices);
 
-        // Set before spawning starts, so an early kill can empty the list mid-spawn and start the
-        // next wave while this one is still spawning.
+        // waveStarting holds until the last spawn, so an early kill that empties the list does not
+        // start the next wave while this one is still spawning.
         waveRunning = true;
-        waveStarting = false;
 
         yield return StartCoroutine(SpawnWaveRoutine(enemyCount, enabledTypeIndices, weights));
+        waveStarting = false;
     }
 
     private IEnumerator SpawnWaveRoutine(int enemyCount, List<int> enabledTypeIndices, List<float> weights)

@@ -48,6 +48,7 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
+        public SceneManagement.Scene scene => new SceneManagement.Scene { isLoaded = !Engine.unloading };
 
         public void SetActive(bool value)
         {

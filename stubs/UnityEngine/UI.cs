@@ -123,6 +123,12 @@ namespace UnityEngine.SceneManagement
         // Loads at the end of the frame: every object not kept goes, then the host builds it.
         public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
     }
+
+    public struct Scene
+    {
+        // False while the scene's objects are being torn down, as OnDestroy sees it on a scene change.
+        public bool isLoaded { get; internal set; }
+    }
 }
 
 namespace Unity.Cinemachine

@@ -38,7 +38,7 @@ public class CombatTests : GameTest
     public void Bullets_FlyPastTheirOwnSideAndDamageTheFirstOtherBody(Type kind)
     {
         Component prefab = null;
-        EntityBase friend = null, foe = null;
+        EntityBase friend = null, foe = null, behind = null;
         Engine.Build(() =>
         {
             var fields = kind == typeof(Bullet) ? new (string, object)[] { ("_speed", 10f), ("_damage", 7f) }
@@ -46,6 +46,7 @@ public class CombatTests : GameTest
             prefab = Projectile(kind, fields);
             friend = Body("Enemy", new Vector3(2, 0, 0));
             foe = Body("Player", new Vector3(4, 0, 0));
+            behind = Body("Player", new Vector3(6, 0, 0));
         });
         var shot = Shoot(prefab, Vector3.zero, Vector3.right, "Enemy");
 
@@ -55,6 +56,7 @@ public class CombatTests : GameTest
 
         Assert.Equal(100f, friend.Health);
         Assert.Equal(93f, foe.Health);
+        Assert.Equal(100f, behind.Health);
         Assert.True(shot == null);
     }
 
@@ -96,6 +98,13 @@ public class CombatTests : GameTest
         var puddle = Assert.Single(All<Acido>());
         Assert.InRange(puddle.transform.position.x, 4f, 8f);
         Run(3f);
+        Assert.Empty(All<Acido>());
+
+        // A scene change while one flies leaves no puddle behind.
+        Shoot(prefab, Vector3.zero, -Vector3.right, "Enemy");
+        Run(0.1f);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Menu");
+        Run(0.1f);
         Assert.Empty(All<Acido>());
     }
 

@@ -79,13 +79,13 @@ public class SceneryTests : GameTest
     public void SaltoFalso_SlidesOverTheGroundTowardItsTarget()
     {
         SaltoFalso salto = null;
-        Engine.Build(() => salto = Add<SaltoFalso>(Obj("SaltoFalso"), ("target", Obj("Target", new Vector3(10, 5, 0)).transform)));
+        Engine.Build(() => salto = Add<SaltoFalso>(Obj("SaltoFalso"), ("target", Obj("Target", new Vector3(10.1f, 5, 0)).transform)));
 
         Run(0.5f);
         Assert.InRange(salto.transform.position.x, 4.8f, 5.2f);
         Assert.Equal(0f, salto.transform.position.y);
         Run(1f);
-        Assert.InRange(salto.transform.position.x, 9.9f, 10.1f);
+        Assert.Equal(10.1f, salto.transform.position.x, 3);
     }
 
     [Fact]

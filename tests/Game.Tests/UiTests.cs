@@ -136,6 +136,13 @@ public class UiTests : GameTest
         Assert.True(sound.GetMusicVolume01() < 0.1f);
         Run(0.7f);
         Assert.InRange(sound.GetMusicVolume01(), 0.499f, 0.501f);
+
+        // A fade that interrupts another still comes back to the level from before both.
+        fader.FadeToDeathMusic();
+        Run(0.3f);
+        fader.FadeToInGameMusic();
+        Run(1.5f);
+        Assert.InRange(sound.GetMusicVolume01(), 0.499f, 0.501f);
     }
 
     [Fact]

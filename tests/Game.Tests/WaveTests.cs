@@ -50,6 +50,19 @@ public class WaveTests : GameTest
     }
 
     [Fact]
+    public void Waves_AnEarlyKillDoesNotStartTheNextWaveWhileThisOneSpawns()
+    {
+        var waves = Waves(1, ("baseEnemies", 2), ("spawnInterval", 1f), ("countdownSeconds", 0));
+
+        Run(0.1f);
+        waves.aliveEnemies.Single().GetComponent<EntityBase>().GetDamage(1000f);
+        Run(1f);
+
+        Assert.Equal(1, waves.currentWave);
+        Assert.Single(waves.aliveEnemies);
+    }
+
+    [Fact]
     public void Waves_CountIsCappedAtMaxEnemies()
     {
         var waves = Waves(1, ("currentWave", 20), ("baseEnemies", 2), ("maxEnemies", 4), ("spawnInterval", 0f), ("countdownSeconds", 0));
