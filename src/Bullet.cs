@@ -27,7 +27,7 @@ public class Bullet : MonoBehaviour
 
     private void OnTriggerEnter(Collider collision)
     {
-        // Tag is the shooter's tag, so a bullet ignores its own side; once going it hits nothing.
+        // Tag is the shooter's tag, so a bullet ignores its own side; after Destruir it hits nothing.
         if (destruyendo || collision.CompareTag(Tag)) { return; }
 
         if (collision.TryGetComponent(out ICanGetDamage canGetDamage))  //aqui se añade interface acordemente

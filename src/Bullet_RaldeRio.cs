@@ -29,7 +29,7 @@ public class Bullet_RaldeRio : MonoBehaviour
 
     private void OnTriggerEnter(Collider collision)
     {
-        // Once going, until the delayed destroy, it hits nothing more.
+        // After Destruir, until the delayed destroy, it hits nothing more.
         if (destruyendo || collision.CompareTag(Tag)) { return; }
 
         if (collision.TryGetComponent(out ICanGetDamage canGetDamage))  //aqui se añade interface acordemente
