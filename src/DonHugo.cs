@@ -64,7 +64,7 @@ public class DonHugo : Enemy
         {
             // Update keeps running after OnBodyChange disables the agent, so the enabled check
             // keeps isStopped and ResetPath off a disabled agent.
-            if (m_Agent != null && ((Behaviour)m_Agent).enabled)
+            if (m_Agent != null && m_Agent.enabled)
             {
                 m_Agent.isStopped = true;
                 m_Agent.ResetPath();
@@ -72,7 +72,7 @@ public class DonHugo : Enemy
             return;
         }
 
-        if (m_Agent == null || !((Behaviour)m_Agent).enabled) return;
+        if (m_Agent == null || !m_Agent.enabled) return;
 
         if (Target == null)
         {
@@ -214,7 +214,7 @@ public class DonHugo : Enemy
 
         if (m_Agent != null)
         {
-            ((Behaviour)m_Agent).enabled = false;
+            m_Agent.enabled = false;
         }
         // Stop the cooldown so it cannot switch the flag back to true once the player controls
         // this body.

@@ -46,7 +46,7 @@ public class DonaLucre : Enemy
         {
             // Only touch the agent while it is enabled, because OnBodyChange disables it but
             // Update keeps running.
-            if (m_Agent != null && ((Behaviour)m_Agent).enabled)
+            if (m_Agent != null && m_Agent.enabled)
             {
                 m_Agent.isStopped = true;
                 m_Agent.ResetPath();
@@ -54,7 +54,7 @@ public class DonaLucre : Enemy
             return;
         }
 
-        if (m_Agent == null || !((Behaviour)m_Agent).enabled) return;
+        if (m_Agent == null || !m_Agent.enabled) return;
 
         if (Target == null)
         {
@@ -243,7 +243,7 @@ public class DonaLucre : Enemy
 
         if (m_Agent != null)
         {
-            ((Behaviour)m_Agent).enabled = false;
+            m_Agent.enabled = false;
         }
       
         // Only the agent and the Run flag are reset here; the special cooldown coroutine keeps

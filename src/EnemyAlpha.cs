@@ -86,7 +86,7 @@ public class EnemyAlpha : Enemy
             return;
         }
 
-        if (m_Agent == null || !((Behaviour)m_Agent).enabled) return;
+        if (m_Agent == null || !m_Agent.enabled) return;
 
         if (Target == null)
         {
@@ -261,7 +261,7 @@ public class EnemyAlpha : Enemy
 
     private IEnumerator AIRollToPointRoutine(Vector3 point)
     {
-        if (m_Agent == null || !((Behaviour)m_Agent).enabled) yield break;
+        if (m_Agent == null || !m_Agent.enabled) yield break;
         if (!m_Agent.isOnNavMesh)
         {
             SnapToNavMesh();
@@ -350,7 +350,7 @@ public class EnemyAlpha : Enemy
         SoundManager.Instance.PlayBobinoideRush();
 
         _speed = baseSpeed + ExtraSpeed;
-        if (m_Agent != null && ((Behaviour)m_Agent).enabled)
+        if (m_Agent != null && m_Agent.enabled)
         {
             m_Agent.speed = _speed;
         }
@@ -386,7 +386,7 @@ public class EnemyAlpha : Enemy
         animator.SetBool("Roll", false);
         _speed = baseSpeed;
 
-        if (m_Agent != null && ((Behaviour)m_Agent).enabled)
+        if (m_Agent != null && m_Agent.enabled)
         {
             m_Agent.speed = baseSpeed;
         }
@@ -409,7 +409,7 @@ public class EnemyAlpha : Enemy
 
         if (m_Agent != null)
         {
-            ((Behaviour)m_Agent).enabled = false;
+            m_Agent.enabled = false;
         }
         // Stop every coroutine so none of them can fire, dash or reset the cooldown once the
         // player controls this body; a running AI dash is ended with ExitRoll.

@@ -45,7 +45,7 @@ public class RaldeRio : Enemy
         // Si el jugador está dentro, detener y no ejecutar lógica
         if (playerInside)
         {
-            if (m_Agent != null && ((Behaviour)m_Agent).enabled)
+            if (m_Agent != null && m_Agent.enabled)
             {
                 m_Agent.isStopped = true;
                 m_Agent.ResetPath();
@@ -55,7 +55,7 @@ public class RaldeRio : Enemy
 
         // Guardas para evitar seguir lógica si no corresponde
         if (m_Agent == null) return;
-        if (!((Behaviour)m_Agent).enabled) return;
+        if (!m_Agent.enabled) return;
         if (Target == null)
         {
             TryBindPlayer();
@@ -194,7 +194,7 @@ public class RaldeRio : Enemy
 
         if (m_Agent != null)
         {
-            ((Behaviour)m_Agent).enabled = false;
+            m_Agent.enabled = false;
         }
         if (m_Rb != null)
         {
