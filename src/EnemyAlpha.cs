@@ -14,7 +14,7 @@ public class EnemyAlpha : Enemy
     private float ExtraSpeed = 10f;
     [SerializeField]
     private float RollTime;
-    // Nuevo: rastrear jugador con NavMeshAgent
+    // Rastrear jugador con NavMeshAgent
     [Header("NAVMESH")]
     private Transform Target;
     [Header("Vision")]
